@@ -24,16 +24,9 @@ namespace highlevelanguage
             {
                 ExprToken item = container[i];
 
-                // Nested tokens print their type, which exprBreakdown sets to the "@n" temporary
-                // that holds their result.
-                if (item.getType() == "raw")
-                {
-                    result += item;
-                }
-                else
-                {
-                    result += item.getType();
-                }
+                // Nested tokens print their group, which exprBreakdown shrinks to the "@n"
+                // temporary that holds its result.
+                result += item;
                 if (i + 1 != container.Count)
                 {
                     result += " ";

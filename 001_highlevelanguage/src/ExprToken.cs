@@ -4,7 +4,7 @@ namespace highlevelanguage
 {
     /// <summary>
     /// An expression token: "raw" tokens carry source text, any other type carries a nested
-    /// ExprResultToken whose result the type names.
+    /// ExprResultToken.
     /// </summary>
     class ExprToken
     {

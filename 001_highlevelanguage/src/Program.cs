@@ -53,8 +53,6 @@ namespace highlevelanguage
                     List<string> errors = new List<string>();
                     variableList = new Dictionary<string, string>();
 
-                    bool loop = false;
-                    bool ifcmd = false;
                     for (int i=0;i<lines.Count;i++)
                     {
                         ExprResultToken[] result = new ExprResultToken[0];
@@ -74,11 +72,9 @@ namespace highlevelanguage
                                     result = sense(lines[i]);
                                     break;
                                 case "for":
-                                    loop = true;
                                     result = startLoop(lines[i]);
                                     break;
                                 case "end":
-                                    loop = false;
                                     result = endLoop(lines[i]);
                                     // loopCount goes up only after endLoop, so a loop's start and
                                     // end labels share one number, and nested loops would share it
@@ -86,17 +82,14 @@ namespace highlevelanguage
                                     loopCount += 1;
                                     break;
                                 case "if":
-                                    // ifCount never goes up, so every if in a file uses the same
-                                    // t1/f1/end1 labels.
-                                    ifcmd = true;
                                     result = ifCMD(lines[i]);
                                     break;
                                 case "else":
                                     result = elseCMD(lines[i]);
                                     break;
                                 case "end if":
-                                    ifcmd = false;
                                     result = endIfCMD(lines[i]);
+                                    ifCount += 1;
                                     break;
                                 default:
                                     try
@@ -114,7 +107,7 @@ namespace highlevelanguage
                                         }
                                     } catch (Exception)
                                     {
-
+                                        throw;
                                     }
                                     break;
                             }
@@ -122,15 +115,7 @@ namespace highlevelanguage
                         {
                             errors.Add("Line #" + (i + 1) + " " + e.Message);
                         }
-                        // Instructions from inside an if body are dropped unless a loop is also
-                        // open, while the if and end if lines add their own output anyway.
-                        if (!ifcmd && !loop)
-                        {
-                            result_final.AddRange(result);
-                        } else if (loop)
-                        {
-                            result_final.AddRange(result);
-                        }
+                        result_final.AddRange(result);
                     }
 
                     // The highest "@n" temporary among arithmetic and dcl/asg operands gives how
@@ -293,8 +278,7 @@ namespace highlevelanguage
         }
 
         /// <summary>
-        /// Like initVariable but for an existing name: complex expressions end in asg, while a
-        /// single operand emits dcl.
+        /// Like initVariable but for an existing name, which is set with asg.
         /// </summary>
         static ExprResultToken[] setVariable(Line line)
         {
@@ -320,7 +304,7 @@ namespace highlevelanguage
             else
             {
                 result_exprtoken = new List<ExprResultToken>();
-                ExprToken cmd = new ExprToken("raw", "dcl");
+                ExprToken cmd = new ExprToken("raw", "asg");
                 ExprToken variable = new ExprToken("raw", line.tokenlist[0].value);
                 ExprToken value = new ExprToken("raw", line.tokenlist[2].value);
                 ExprResultToken expr = new ExprResultToken(new ExprToken[] { cmd, variable, value });
@@ -523,8 +507,8 @@ namespace highlevelanguage
             lastExpr.Reverse();
             ExprResultToken lastBreakup = new ExprResultToken(lastExpr.ToArray());
             breakupQueue.Enqueue(lastBreakup);
-            // Each group writes into "@" + (counter + 1), its queue position, so a nested "@k"
-            // token points to group k's result.
+            // Each step writes into a temporary of its own, "@" + (counter + 1); a nested group
+            // token prints its group, which by then has shrunk to the temporary of its last step.
             int counter = 0;
             foreach (ExprResultToken item in breakupQueue)
             {
@@ -552,6 +536,7 @@ namespace highlevelanguage
                             ExprToken a = new ExprToken("raw", "@" + (counter + 1));
                             ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, a});
                             stickBreak.Add(result_temp);
+                            counter++;
                             j = 0;
                         }
                     }
@@ -574,6 +559,7 @@ namespace highlevelanguage
                             ExprToken responder = new ExprToken("raw", "@" + (counter + 1));
                             ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, responder });
                             stickBreak.Add(result_temp);
+                            counter++;
                             j = 0;
                         }
                         else if (a == "-")
@@ -589,6 +575,7 @@ namespace highlevelanguage
                             ExprToken responder = new ExprToken("raw", "@"+(counter + 1));
                             ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, responder });
                             stickBreak.Add(result_temp);
+                            counter++;
                             j = 0;
                         }
                         
@@ -596,8 +583,6 @@ namespace highlevelanguage
                     // The group is scanned again until a full pass changes nothing.
                     status = !value_return;
                 }
-                
-                counter++;
             }
             return stickBreak;
         }

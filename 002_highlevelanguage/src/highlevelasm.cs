@@ -64,8 +64,6 @@ namespace highlevelanguage
                     List<string> error = new List<string>();
                     //stores the variable into a dictionary in which the name is the key
                     variableList = new Dictionary<string, string>();
-                    bool loopstart = false;
-                    bool ifstart = false; 
 
                     for (int i = 0; i < lineList.Count; i++)
                     {
@@ -93,8 +91,6 @@ namespace highlevelanguage
 
                                 //looking for "for" token in the first token
                                 case "for":
-                                    loopstart = true;
-
                                     //Since we need a return value that can be processed in different ways (from dcl @ value to asg @, value)
                                     //We use Expression result that can be broken down into individual commands that can be modified by the expression breakdown function
                                     tokens = startLoop(lineList[i]);
@@ -102,14 +98,12 @@ namespace highlevelanguage
 
                                 //looking for "end" token in the first token
                                 case "end":
-                                    loopstart = false;
                                     tokens = endLoop(lineList[i]);
                                     loopCount++;
                                     break;
 
                                 //looking for "if" token in the first token
                                 case "if":
-                                    ifstart = true;
                                     tokens = ifCMD(lineList[i]);
                                     break;
 
@@ -120,8 +114,8 @@ namespace highlevelanguage
 
                                 //looking for "end if" token in the first token
                                 case "end if":
-                                    ifstart = false;
                                     tokens = endIfCMD(lineList[i]);
+                                    ifCount++;
                                     break;
 
                                 //looking for whether it is setting variables or initializing variables.
@@ -156,16 +150,7 @@ namespace highlevelanguage
                             // on to the next line.
                             error.Add("Line #" + (i+1).ToString() + " " + e.Message);
                         }
-                        // Tokens are appended when no if block is open, or whenever a loop is
-                        // open. The flags are set before this point, so an "if" line is judged
-                        // with ifstart already true and an "end if" line with it already false.
-                        if (!ifstart && !loopstart)
-                        {
-                            AssemblyCode.AddRange(tokens);
-                        }else if (loopstart)
-                        {
-                            AssemblyCode.AddRange(tokens);
-                        }
+                        AssemblyCode.AddRange(tokens);
                     }
 
                     //look for @number and find the highest number 
@@ -400,7 +385,7 @@ namespace highlevelanguage
             {
                 converted = new List<ExprResultToken>();
 
-                ExprToken cmd = new ExprToken("raw", "dcl");
+                ExprToken cmd = new ExprToken("raw", "asg");
                 ExprToken variable = new ExprToken("raw", line.tokenlist[0].value);
                 ExprToken value = new ExprToken("raw", line.tokenlist[2].value);
 
@@ -510,8 +495,8 @@ namespace highlevelanguage
         {
             List<ExprToken> sns = convertToExprTree(line.tokenlist);
             ExprToken cmd = new ExprToken("raw", "sns");
-            // Emits "sns" followed by the second token of the line.
-            ExprResultToken expr = new ExprResultToken(new ExprToken[] { cmd, sns[1] });
+            // Emits "sns" followed by the name, the third token of the line.
+            ExprResultToken expr = new ExprResultToken(new ExprToken[] { cmd, sns[2] });
             return new ExprResultToken[] { expr };
         }
 
@@ -612,8 +597,7 @@ namespace highlevelanguage
                         //Mark it as an expression result and use it as a temp variable
                         childExpr.Enqueue(prnths);
                         // The group's type string becomes "@" plus the queue length, so the first
-                        // group is @1 and the second @2. ExprResultToken.ToString prints this type
-                        // in place of the group's contents.
+                        // group is @1 and the second @2.
                         stck.Push(new ExprToken("@" + childExpr.Count.ToString(), prnths));
                     }
                     else
@@ -649,9 +633,9 @@ namespace highlevelanguage
 
             //Second breakdown time
             int currentLine = 0;
-            // currentLine counts queued expressions, and expression k writes every step into temp
-            // @k+1. That name matches the "@k+1" type given to the group with the same position,
-            // so later expressions refer to it.
+            // currentLine counts the steps, and each step writes into a temp of its own,
+            // @currentLine+1. A group token prints its group, which by then has shrunk to the
+            // temp of its last step, so later expressions refer to it.
             foreach (ExprResultToken item in childExpr)
             {
                 //When equal operator is not encountered, iterrate through the expression looking for asterix mark
@@ -664,7 +648,7 @@ namespace highlevelanguage
                     bool opDetected = false;
                     // All "*" steps are reduced before any "+" or "-", which gives multiplication
                     // higher precedence. Example: "2 + 3 * x" gives mul 3, x, @1 and then add 2,
-                    // @1, @1.
+                    // @1, @2.
                     for (int i = 0; i < item.container.Count; i++)
                     {
                         ExprToken current = item.container[i];
@@ -679,8 +663,7 @@ namespace highlevelanguage
                             //remove the values instead of replacing the values as it will remove the indices of the container
                             item.container.RemoveAt(i +1);
                             item.container.RemoveAt(i);
-                            // Chained steps reuse the same temp. Example: "a * b * c" gives mul a,
-                            // b, @1 and then mul @1, c, @1.
+                            // Example: "a * b * c" gives mul a, b, @1 and then mul @1, c, @2.
                             item.container[i - 1] = new ExprToken("raw", "@" + (currentLine+1));
 
                             opDetected = true;
@@ -692,6 +675,7 @@ namespace highlevelanguage
 
                             //Write somewhere as order matters
                             returnval.Add(py);
+                            currentLine++;
 
                         //When addition operator is not encountered, iterrate through the expression looking for plus mark
                         //When it arrives, save the two tokens before and after the plus mark.
@@ -725,6 +709,7 @@ namespace highlevelanguage
 
                             //Write somewhere as order matters
                             returnval.Add(py);
+                            currentLine++;
 
                         //Start from beginning
                             i = 0;
@@ -752,6 +737,7 @@ namespace highlevelanguage
 
                             //Write somewhere as order matters
                             returnval.Add(py);
+                            currentLine++;
 
                             //Start from beginning
                             i = 0;                           
@@ -762,8 +748,6 @@ namespace highlevelanguage
                     // result temp.
                     iter = !opDetected;
                 }
-                currentLine++;
-                
             }
 
             //Return it as an expression result list
@@ -791,16 +775,9 @@ namespace highlevelanguage
             for(int i = 0; i < container.Count;i++)
             {
                 ExprToken chr = container[i];
-                // Raw tokens print their text. Grouped tokens print their "@k" type name instead
-                // of their contents.
-                if(chr.getType() == "raw")
-                {
-                    s = s + chr;
-                }
-                else
-                {
-                    s = s + chr.getType();
-                }
+                // Grouped tokens print their contents, which exprBreakdown shrinks to the temp
+                // holding the group's result.
+                s = s + chr;
 
                 if(i+1 != container.Count)
                 {
