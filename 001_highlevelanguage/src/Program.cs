@@ -92,22 +92,16 @@ namespace highlevelanguage
                                     ifCount += 1;
                                     break;
                                 default:
-                                    try
+                                    // The name is added before its expression is translated,
+                                    // so a line such as x = x + 1 that declares x can refer to
+                                    // x.
+                                    if (!variableExist(lines[i].tokenlist[0].ToString()))
                                     {
-                                        // The name is added before its expression is translated,
-                                        // so a line such as x = x + 1 that declares x can refer to
-                                        // x.
-                                        if (!variableExist(lines[i].tokenlist[0].ToString()))
-                                        {
-                                            variableList.Add(lines[i].tokenlist[0].ToString(), lines[i].tokenlist[0].ToString());
-                                            result = initVariable(lines[i]);
-                                        } else
-                                        {
-                                            result = setVariable(lines[i]);
-                                        }
-                                    } catch (Exception)
+                                        variableList.Add(lines[i].tokenlist[0].ToString(), lines[i].tokenlist[0].ToString());
+                                        result = initVariable(lines[i]);
+                                    } else
                                     {
-                                        throw;
+                                        result = setVariable(lines[i]);
                                     }
                                     break;
                             }
