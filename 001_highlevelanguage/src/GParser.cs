@@ -73,17 +73,16 @@ namespace highlevelanguage
                         // Skipping whitespace tokens
                         if (parser.CurrentToken().Data.ToString().Trim() != "")
                         {
-                            // Assumes each new line shows up once its first token is read and
-                            // lines arrive in order, with no gap; a line index ahead of
-                            // lines.Count would throw here.
-                            if (lines.Count == parser.CurrentPosition().Line)
+                            // A new Line starts when the token's source line differs from the last
+                            // Line's, so source lines without tokens get no Line.
+                            if (lines.Count == 0 || lines[lines.Count - 1].line != parser.CurrentPosition().Line)
                             {
                                 lines.Add(new Line(parser.CurrentPosition().Line));
-                                lines[parser.CurrentPosition().Line].tokenlist.Add(new Token(parser.CurrentToken().Data));
+                                lines[lines.Count - 1].tokenlist.Add(new Token(parser.CurrentToken().Data));
                             }
                             else
                             {
-                                lines[parser.CurrentPosition().Line].tokenlist.Add(new Token(parser.CurrentToken().Data));
+                                lines[lines.Count - 1].tokenlist.Add(new Token(parser.CurrentToken().Data));
                             }
                         }
                         break;

@@ -9,7 +9,7 @@ namespace highlevelanguage
     /// </summary>
     class Line
     {
-        int line;
+        public int line;
         public List<Token> tokenlist = new List<Token>();
         public Line(int line)
         {

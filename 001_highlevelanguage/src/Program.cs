@@ -12,10 +12,15 @@ namespace highlevelanguage
     class Program
     {
         /// <summary>
-        /// Label counters shared by every loop and if in the file; they are never reset.
+        /// Label numbers of the innermost open loop and if. Each new block takes the next number
+        /// after loopTotal or ifTotal, and the outer block's number comes back at its end.
         /// </summary>
         static int loopCount = 1;
         static int ifCount = 1;
+        static int loopTotal = 0;
+        static int ifTotal = 0;
+        static Stack<int> outerLoops = new Stack<int>();
+        static Stack<int> outerIfs = new Stack<int>();
         /// <summary>
         /// Keys are the names declared so far; the values are not used.
         /// </summary>
@@ -40,9 +45,9 @@ namespace highlevelanguage
                 {
                     if (line != "")
                     {
-                        // Blank lines are dropped and each line gets a leading space, so parser
-                        // line numbers count only non-blank lines and Line #n in errors follows
-                        // that count.
+                        // Empty lines are dropped and each line gets a leading space, so parser
+                        // line numbers count only non-empty lines; Line #n in errors counts only
+                        // lines holding tokens.
                         parsestring = parsestring + " " + line + "\r\n";
                     }
                 }
@@ -72,16 +77,17 @@ namespace highlevelanguage
                                     result = sense(lines[i]);
                                     break;
                                 case "for":
+                                    outerLoops.Push(loopCount);
+                                    loopCount = ++loopTotal;
                                     result = startLoop(lines[i]);
                                     break;
                                 case "end":
                                     result = endLoop(lines[i]);
-                                    // loopCount goes up only after endLoop, so a loop's start and
-                                    // end labels share one number, and nested loops would share it
-                                    // too.
-                                    loopCount += 1;
+                                    loopCount = outerLoops.Pop();
                                     break;
                                 case "if":
+                                    outerIfs.Push(ifCount);
+                                    ifCount = ++ifTotal;
                                     result = ifCMD(lines[i]);
                                     break;
                                 case "else":
@@ -89,7 +95,7 @@ namespace highlevelanguage
                                     break;
                                 case "end if":
                                     result = endIfCMD(lines[i]);
-                                    ifCount += 1;
+                                    ifCount = outerIfs.Pop();
                                     break;
                                 default:
                                     // The name is added before its expression is translated,
@@ -239,16 +245,13 @@ namespace highlevelanguage
         {
             List<ExprToken> temp = convertToExprTree(line.tokenlist.GetRange(2, line.tokenlist.Count-2));
             // A single operand is declared directly; longer expressions become temporary steps,
-            // then dcl of the name to the last step's target.
+            // then dcl of the name to what exprBreakdown reduced temp to.
             if (temp.Count > 1)
             {
                 List<ExprResultToken> result_exprtoken = exprBreakdown(ref temp);
                 try
                 {
-                    // If there were no steps (for example an empty result), the catch leaves out
-                    // the dcl and only the steps are returned.
-                    ExprResultToken last_expr = result_exprtoken[result_exprtoken.Count - 1];
-                    ExprToken last_token = last_expr.container[last_expr.container.Count - 1];
+                    ExprToken last_token = temp[temp.Count - 1];
                     ExprToken cmd = new ExprToken("raw", "dcl");
                     ExprToken variable = new ExprToken("raw", line.tokenlist[0].value);
                     ExprResultToken expr = new ExprResultToken(new ExprToken[] { cmd, variable, last_token });
@@ -283,8 +286,7 @@ namespace highlevelanguage
                 result_exprtoken = exprBreakdown(ref temp);
                 try
                 {
-                    ExprResultToken last_expr = result_exprtoken[result_exprtoken.Count - 1];
-                    ExprToken last_token = last_expr.container[last_expr.container.Count - 1];
+                    ExprToken last_token = temp[temp.Count - 1];
                     ExprToken cmd = new ExprToken("raw", "asg");
                     ExprToken variable = new ExprToken("raw", line.tokenlist[0].value);
                     ExprResultToken expr = new ExprResultToken(new ExprToken[] { cmd, variable, last_token });
@@ -578,6 +580,9 @@ namespace highlevelanguage
                     status = !value_return;
                 }
             }
+            // line is handed back as the reduced last group: the last step's temporary, or the
+            // lone operand of a group such as (x) that needed no step.
+            line = lastBreakup.container;
             return stickBreak;
         }
     }

@@ -8,11 +8,17 @@ namespace highlevelanguage
     class Program
     {
         /// <summary>
-        /// Label counters start at 1, which gives loop1, lt1, lf1, lend1 and so on. loopCount is
-        /// bumped only after "end", so a loop's start and its end share one number.
+        /// Label numbers start at 1, which gives loop1, lt1, lf1, lend1 and so on. loopCount and
+        /// ifCount hold the innermost open block's number, so its start and its end share it; a
+        /// new block takes the next number after loopTotal or ifTotal, and the outer block's
+        /// number comes back at its end.
         /// </summary>
         private static int loopCount = 1;
         private static int ifCount = 1;
+        private static int loopTotal = 0;
+        private static int ifTotal = 0;
+        private static Stack<int> outerLoops = new Stack<int>();
+        private static Stack<int> outerIfs = new Stack<int>();
         /// <summary>
         /// Keys are declared variable names. exprBreakdown reads this list to reject undeclared
         /// names.
@@ -45,9 +51,8 @@ namespace highlevelanguage
                     if (line != "")
                     {
                         // Every kept line gets a leading space and a CRLF, and blank lines are
-                        // dropped. Parser line numbers therefore count only non-empty lines, and
-                        // the lines list in GParser is indexed by them. An error reported as "Line
-                        // #n" also counts only non-empty lines.
+                        // dropped. Parser line numbers therefore count only non-empty lines. An
+                        // error reported as "Line #n" counts only lines holding tokens.
                         input = input + " " + line + "\r\n";
                         lineCount++;
                     }
@@ -93,17 +98,21 @@ namespace highlevelanguage
                                 case "for":
                                     //Since we need a return value that can be processed in different ways (from dcl @ value to asg @, value)
                                     //We use Expression result that can be broken down into individual commands that can be modified by the expression breakdown function
+                                    outerLoops.Push(loopCount);
+                                    loopCount = ++loopTotal;
                                     tokens = startLoop(lineList[i]);
                                     break;
 
                                 //looking for "end" token in the first token
                                 case "end":
                                     tokens = endLoop(lineList[i]);
-                                    loopCount++;
+                                    loopCount = outerLoops.Pop();
                                     break;
 
                                 //looking for "if" token in the first token
                                 case "if":
+                                    outerIfs.Push(ifCount);
+                                    ifCount = ++ifTotal;
                                     tokens = ifCMD(lineList[i]);
                                     break;
 
@@ -115,7 +124,7 @@ namespace highlevelanguage
                                 //looking for "end if" token in the first token
                                 case "end if":
                                     tokens = endIfCMD(lineList[i]);
-                                    ifCount++;
+                                    ifCount = outerIfs.Pop();
                                     break;
 
                                 //looking for whether it is setting variables or initializing variables.
@@ -315,15 +324,14 @@ namespace highlevelanguage
             List<ExprResultToken> converted;
             if (toExpr.Count > 1)
             {
-                // exprBreakdown rewrites toExpr through the ref parameter and returns the
-                // instructions in the order they must run.
+                // exprBreakdown rewrites toExpr through the ref parameter to the expression's
+                // result and returns the instructions in the order they must run.
                 converted = exprBreakdown(ref toExpr);
 
                 try
                 {
                     //Instantiate previous expression result strings to variable
-                    ExprResultToken previousExpr = converted[converted.Count - 1];
-                    ExprToken orginalvar = previousExpr.container[previousExpr.container.Count - 1];
+                    ExprToken orginalvar = toExpr[toExpr.Count - 1];
 
                     ExprToken cmd = new ExprToken("raw", "dcl");
                     ExprToken variable = new ExprToken("raw", line.tokenlist[0].value);
@@ -367,8 +375,7 @@ namespace highlevelanguage
                 try
                 {
                     //Instantiate previous expression result strings to variable
-                    ExprResultToken previousExpr = converted[converted.Count - 1];
-                    ExprToken orginalvar = previousExpr.container[previousExpr.container.Count - 1];
+                    ExprToken orginalvar = toExpr[toExpr.Count - 1];
 
                     ExprToken cmd = new ExprToken("raw", "asg");
                     ExprToken variable = new ExprToken("raw", line.tokenlist[0].value);
@@ -750,6 +757,10 @@ namespace highlevelanguage
                 }
             }
 
+            // line is handed back as the reduced last group: the last step's temp, or the lone
+            // operand of a group such as (x) that needed no step.
+            line = resultToken.container;
+
             //Return it as an expression result list
             return returnval;
         }
@@ -867,10 +878,10 @@ namespace highlevelanguage
     class Line
     {
         /// <summary>
-        /// The parser line number this Line was created for. It is stored but not otherwise used
-        /// here.
+        /// The parser line number this Line was created for. GParser compares it to tell when a
+        /// new line begins.
         /// </summary>
-        int line;
+        public int line;
         public List<Token> tokenlist = new List<Token>();
         public Line(int line)
         {
@@ -1007,17 +1018,16 @@ namespace highlevelanguage
                         // Whitespace-only tokens are skipped, so line breaks and spaces never
                         // reach the token lists.
                         if(parser.CurrentToken().Data.ToString().Trim() != "") { 
-                            // A new Line is created only when the list length equals the current
-                            // parser line, so lines must arrive numbered from zero without gaps.
-                            // Dropping blank input lines in Main keeps that true.
-                            if (lines.Count == parser.CurrentPosition().Line)
+                            // A new Line is created when the token's parser line differs from the
+                            // last Line's, so a line holding only spaces gets no Line.
+                            if (lines.Count == 0 || lines[lines.Count - 1].line != parser.CurrentPosition().Line)
                             {
                                 lines.Add(new Line(parser.CurrentPosition().Line));
-                                lines[parser.CurrentPosition().Line].tokenlist.Add(new Token(parser.CurrentToken().Data));
+                                lines[lines.Count - 1].tokenlist.Add(new Token(parser.CurrentToken().Data));
                             }
                             else
                             {
-                                lines[parser.CurrentPosition().Line].tokenlist.Add(new Token(parser.CurrentToken().Data));
+                                lines[lines.Count - 1].tokenlist.Add(new Token(parser.CurrentToken().Data));
                             }
                         }
                         break;
