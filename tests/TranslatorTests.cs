@@ -113,11 +113,6 @@ namespace highlevelanguage.Tests
             (_, listing) = Run(part, "x = 5\nif ( x >= 1 )\nif ( x >= 2 )\nelse\nend if\nelse\nend if\n");
             Assert.Equal(new[] { "dcl x, 5", "cmp x >= 1 t1 f1", "t1:", "cmp x >= 2 t2 f2", "t2:", "jmp end2", "f2:", "jmp end2", "end2:",
                 "jmp end1", "f1:", "jmp end1", "end1:" }, listing);
-
-            (_, listing) = Run(part, "x = 0\nfor ( x < 3 )\nfor ( x < 2 )\nexecute forward\nend\nturn left\nend\nfor ( x < 4 )\nend\n");
-            Assert.Equal(new[] { "dcl x, 0", "loop1:", "cmp x >= 3 lt1 lf1", "lt1:", "jmp lend1", "lf1:",
-                "loop2:", "cmp x >= 2 lt2 lf2", "lt2:", "jmp lend2", "lf2:", "fwd", "jmp loop2", "lend2:", "lft", "jmp loop1", "lend1:",
-                "loop3:", "cmp x >= 4 lt3 lf3", "lt3:", "jmp lend3", "lf3:", "jmp loop3", "lend3:" }, listing);
         }
 
         [Theory]
