@@ -41,7 +41,6 @@ namespace highlevelanguage
                 StreamWriter writer = new StreamWriter(args[1]);
 
                 //Create new reader to be parsed by the parser
-                int lineCount = 0;
                 string line = "";
                 string input = "";
 
@@ -54,7 +53,6 @@ namespace highlevelanguage
                         // dropped. Parser line numbers therefore count only non-empty lines. An
                         // error reported as "Line #n" counts only lines holding tokens.
                         input = input + " " + line + "\r\n";
-                        lineCount++;
                     }
                 }
 
@@ -361,9 +359,6 @@ namespace highlevelanguage
         }
         private static ExprResultToken[] setVariable(Line line)
         {
-            List<Line> prependedLines = new List<Line>();
-            List<Line> appendedLines = new List<Line>();
-
             // Same right-hand-side slice as initVariable. The result is stored with asg because
             // the variable already exists.
             List<ExprToken> toExpr = convertToExprTree(line.tokenlist.GetRange(2, line.tokenlist.Count - 2));
@@ -779,10 +774,6 @@ namespace highlevelanguage
         public override string ToString()
         {
             string s = "";
-            foreach(ExprToken names in container)
-            {
-
-            }
             for(int i = 0; i < container.Count;i++)
             {
                 ExprToken chr = container[i];
