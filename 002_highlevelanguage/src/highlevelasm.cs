@@ -177,8 +177,8 @@ namespace highlevelanguage
                                     // Everything after the '@' must parse as an int, or int.Parse
                                     // throws here. That exception is outside the per-line try, so
                                     // it is not turned into a "Line #" error.
-                                    int linenum = int.Parse(item.container[i].ToString().Substring(1));
-                                    if (linenum > prependVariable) prependVariable = linenum;
+                                    int tempNumber = int.Parse(item.container[i].ToString().Substring(1));
+                                    if (tempNumber > prependVariable) prependVariable = tempNumber;
                                 }
                             }
                         }
@@ -329,12 +329,12 @@ namespace highlevelanguage
                 try
                 {
                     //Instantiate previous expression result strings to variable
-                    ExprToken orginalvar = toExpr[toExpr.Count - 1];
+                    ExprToken lastToken = toExpr[toExpr.Count - 1];
 
                     ExprToken cmd = new ExprToken("raw", "dcl");
                     ExprToken variable = new ExprToken("raw", line.tokenlist[0].value);
 
-                    ExprResultToken instanceExpr = new ExprResultToken(new ExprToken[] { cmd, variable, orginalvar });
+                    ExprResultToken instanceExpr = new ExprResultToken(new ExprToken[] { cmd, variable, lastToken });
                     converted.Add(instanceExpr);
                 }
                 catch(Exception e)
@@ -370,12 +370,12 @@ namespace highlevelanguage
                 try
                 {
                     //Instantiate previous expression result strings to variable
-                    ExprToken orginalvar = toExpr[toExpr.Count - 1];
+                    ExprToken lastToken = toExpr[toExpr.Count - 1];
 
                     ExprToken cmd = new ExprToken("raw", "asg");
                     ExprToken variable = new ExprToken("raw", line.tokenlist[0].value);
 
-                    ExprResultToken instanceExpr = new ExprResultToken(new ExprToken[] { cmd, variable, orginalvar });
+                    ExprResultToken instanceExpr = new ExprResultToken(new ExprToken[] { cmd, variable, lastToken });
                     converted.Add(instanceExpr);
                 }
                 catch (Exception e)
@@ -414,13 +414,13 @@ namespace highlevelanguage
             ExprToken f = new ExprToken("raw", "lf" + loopCount);
             ExprToken ltt = new ExprToken("raw", "lt" + loopCount + ":");
             ExprToken jmp = new ExprToken("raw", "jmp");
-            ExprToken jmptval = new ExprToken("raw", "lend" + loopCount);
+            ExprToken jmpTarget = new ExprToken("raw", "lend" + loopCount);
             ExprToken lff = new ExprToken("raw", "lf" + loopCount + ":");
 
             ExprResultToken labelExpr = new ExprResultToken(new ExprToken[] { label });
             ExprResultToken condExpr = new ExprResultToken(new ExprToken[] { cmd, var, op, val, t, f });
             ExprResultToken lttExpr = new ExprResultToken(new ExprToken[] { ltt });
-            ExprResultToken jmpExpr = new ExprResultToken(new ExprToken[] { jmp, jmptval });
+            ExprResultToken jmpExpr = new ExprResultToken(new ExprToken[] { jmp, jmpTarget });
             ExprResultToken lffExpr = new ExprResultToken(new ExprToken[] { lff });
 
             // Order matters: loopN: then cmp var >= val ltN lfN, then ltN: jmp lendN, then lfN:
@@ -456,8 +456,8 @@ namespace highlevelanguage
             //Only accepts forward command.
             if (line.tokenlist[1] == "forward")
             {
-                ExprToken rst = new ExprToken("raw", "fwd");
-                ExprResultToken resultexpr = new ExprResultToken(new ExprToken[] { rst });
+                ExprToken cmd = new ExprToken("raw", "fwd");
+                ExprResultToken resultexpr = new ExprResultToken(new ExprToken[] { cmd });
                 return new ExprResultToken[] { resultexpr };
 
             }
@@ -477,13 +477,13 @@ namespace highlevelanguage
             ///put those into corresponding movement.
             if (line.tokenlist[1] == "left")
             {
-                ExprToken rstd_left = new ExprToken("raw", "lft");
-                ExprResultToken resultexpr = new ExprResultToken(new ExprToken[] { rstd_left });
+                ExprToken cmd = new ExprToken("raw", "lft");
+                ExprResultToken resultexpr = new ExprResultToken(new ExprToken[] { cmd });
                 return new ExprResultToken[] { resultexpr };
             }else if (line.tokenlist[1] == "right")
             {
-                ExprToken rstd_right = new ExprToken("raw", "rgt");
-                ExprResultToken resultexpr = new ExprResultToken(new ExprToken[] { rstd_right });
+                ExprToken cmd = new ExprToken("raw", "rgt");
+                ExprResultToken resultexpr = new ExprResultToken(new ExprToken[] { cmd });
                 return new ExprResultToken[] { resultexpr };
             }
             else
@@ -529,10 +529,10 @@ namespace highlevelanguage
         private static ExprResultToken[] elseCMD(Line line)
         {
             ExprToken jmp = new ExprToken("raw", "jmp");
-            ExprToken bridgeTest = new ExprToken("raw", "end" + ifCount);
+            ExprToken jmpTarget = new ExprToken("raw", "end" + ifCount);
             ExprToken bridge = new ExprToken("raw", "f" + ifCount + ":");
 
-            ExprResultToken jmpExpr = new ExprResultToken(new ExprToken[] { jmp, bridgeTest });
+            ExprResultToken jmpExpr = new ExprResultToken(new ExprToken[] { jmp, jmpTarget });
             ExprResultToken bridgeExpr = new ExprResultToken(new ExprToken[] { bridge });
 
             // Ends the true branch with a jump to endN, then places fN: so the false branch starts
@@ -544,10 +544,10 @@ namespace highlevelanguage
         private static ExprResultToken[] endIfCMD(Line line)
         {
             ExprToken jmp = new ExprToken("raw", "jmp");
-            ExprToken bridgeTest = new ExprToken("raw", "end" + ifCount);
+            ExprToken jmpTarget = new ExprToken("raw", "end" + ifCount);
             ExprToken bridge = new ExprToken("raw", "end" + ifCount + ":");
 
-            ExprResultToken jmpExpr = new ExprResultToken(new ExprToken[] { jmp, bridgeTest });
+            ExprResultToken jmpExpr = new ExprResultToken(new ExprToken[] { jmp, jmpTarget });
             ExprResultToken bridgeExpr = new ExprResultToken(new ExprToken[] { bridge });
 
             // Emits a jump to endN and then the endN: label itself.
@@ -634,9 +634,9 @@ namespace highlevelanguage
             childExpr.Enqueue(resultToken);
 
             //Second breakdown time
-            int currentLine = 0;
-            // currentLine counts the steps, and each step writes into a temp of its own,
-            // @currentLine+1. A group token prints its group, which by then has shrunk to the
+            int stepCount = 0;
+            // stepCount counts the steps, and each step writes into a temp of its own,
+            // @stepCount+1. A group token prints its group, which by then has shrunk to the
             // temp of its last step, so later expressions refer to it.
             foreach (ExprResultToken item in childExpr)
             {
@@ -666,18 +666,18 @@ namespace highlevelanguage
                             item.container.RemoveAt(i +1);
                             item.container.RemoveAt(i);
                             // Example: "a * b * c" gives mul a, b, @1 and then mul @1, c, @2.
-                            item.container[i - 1] = new ExprToken("raw", "@" + (currentLine+1));
+                            item.container[i - 1] = new ExprToken("raw", "@" + (stepCount+1));
 
                             opDetected = true;
 
                             //store the op1 op2 into a sperate variable with @num referencd as a temp variable to be used as a result
-                            ExprToken commentsymb = new ExprToken("raw", "mul");
-                            ExprToken @var = new ExprToken("raw", "@" + (currentLine+1));
-                            ExprResultToken py = new ExprResultToken(new ExprToken[] { commentsymb, op1, op2, @var});
+                            ExprToken cmd = new ExprToken("raw", "mul");
+                            ExprToken target = new ExprToken("raw", "@" + (stepCount+1));
+                            ExprResultToken stepExpr = new ExprResultToken(new ExprToken[] { cmd, op1, op2, target});
 
                             //Write somewhere as order matters
-                            returnval.Add(py);
-                            currentLine++;
+                            returnval.Add(stepExpr);
+                            stepCount++;
 
                         //When addition operator is not encountered, iterrate through the expression looking for plus mark
                         //When it arrives, save the two tokens before and after the plus mark.
@@ -700,18 +700,18 @@ namespace highlevelanguage
                             //remove the values instead of replacing the values as it will remove the indices of the container
                             item.container.RemoveAt(i + 1);
                             item.container.RemoveAt(i);
-                           item.container[i - 1] = new ExprToken("raw", "@" + (currentLine+1));
+                           item.container[i - 1] = new ExprToken("raw", "@" + (stepCount+1));
 
                             opDetected = true;
 
                             //store the op1 op2 into a sperate variable with @num referencd as a temp variable to be used as a result
-                            ExprToken commentsymb = new ExprToken("raw", "add");
-                            ExprToken @var = new ExprToken("raw", "@" + (currentLine+1));
-                            ExprResultToken py = new ExprResultToken(new ExprToken[] { commentsymb, op1, op2, @var });
+                            ExprToken cmd = new ExprToken("raw", "add");
+                            ExprToken target = new ExprToken("raw", "@" + (stepCount+1));
+                            ExprResultToken stepExpr = new ExprResultToken(new ExprToken[] { cmd, op1, op2, target });
 
                             //Write somewhere as order matters
-                            returnval.Add(py);
-                            currentLine++;
+                            returnval.Add(stepExpr);
+                            stepCount++;
 
                         //Start from beginning
                             i = 0;
@@ -728,18 +728,18 @@ namespace highlevelanguage
                             //remove the values instead of replacing the values as it will remove the indices of the container
                             item.container.RemoveAt(i + 1);
                             item.container.RemoveAt(i);
-                            item.container[i - 1] = new ExprToken("raw", "@" + (currentLine+1));
+                            item.container[i - 1] = new ExprToken("raw", "@" + (stepCount+1));
 
                             opDetected = true;
 
                             //store the op1 op2 into a sperate variable with @num referencd as a temp variable to be used as a result
-                            ExprToken commentsymb = new ExprToken("raw", "sub");
-                            ExprToken @var = new ExprToken("raw", "@" + (currentLine+1));
-                            ExprResultToken py = new ExprResultToken(new ExprToken[] { commentsymb, op1, op2, @var });
+                            ExprToken cmd = new ExprToken("raw", "sub");
+                            ExprToken target = new ExprToken("raw", "@" + (stepCount+1));
+                            ExprResultToken stepExpr = new ExprResultToken(new ExprToken[] { cmd, op1, op2, target });
 
                             //Write somewhere as order matters
-                            returnval.Add(py);
-                            currentLine++;
+                            returnval.Add(stepExpr);
+                            stepCount++;
 
                             //Start from beginning
                             i = 0;                           
@@ -957,7 +957,7 @@ namespace highlevelanguage
         
         public bool Parse(TextReader reader)
         {
-            bool PARSING = false;
+            bool DONE = false;
             bool ACCEPTED = false;
 
             parser.Open(reader);
@@ -965,10 +965,10 @@ namespace highlevelanguage
             // are used here anyway.
             parser.TrimReductions = true;
 
-            PARSING = false;
-            // PARSING is the stop flag: it turns true on accept or on any error. Only Accept sets
+            DONE = false;
+            // DONE is the stop flag: it turns true on accept or on any error. Only Accept sets
             // the return value to true.
-            while (!PARSING)
+            while (!DONE)
             {   
                 //ParseMessage is the current step of the parser.
                 //Lexical error is error in the tokens.
@@ -982,13 +982,13 @@ namespace highlevelanguage
                     //When lexical error occurs (when the token is not defined in the grammar)
                     case GOLD.ParseMessage.LexicalError:
                         FailMessage = "Lexical Error:\nPosition: " + parser.CurrentPosition().Line + ", " + parser.CurrentPosition().Column + "\nRead: " + parser.CurrentToken().Data;
-                        PARSING = true;
+                        DONE = true;
                         break;
                         
                     //When syntax error occurs (when the next token is undefined in the current token)
                     case GOLD.ParseMessage.SyntaxError:
                         FailMessage = "Syntax Error:\nPosition: " + parser.CurrentPosition().Line + ", " + parser.CurrentPosition().Column + "\nRead: " + parser.CurrentToken().Data + "\nExpecting: " + parser.ExpectedSymbols().Text();
-                        PARSING = true;
+                        DONE = true;
                         break;
 
                     //Reduction 
@@ -1000,7 +1000,7 @@ namespace highlevelanguage
                     case GOLD.ParseMessage.Accept:
                         // Root is kept for callers, but Main uses only the per-line token lists.
                         Root = (GOLD.Reduction)parser.CurrentReduction;
-                        PARSING = true;
+                        DONE = true;
                         ACCEPTED = true;
                         break;
 
@@ -1025,19 +1025,19 @@ namespace highlevelanguage
 
                     //Internal error in the parser, stop parsing
                     case GOLD.ParseMessage.InternalError:
-                        PARSING = true;
+                        DONE = true;
                         break;
 
                     //Tables not loaded
                     case GOLD.ParseMessage.NotLoadedError:
                         FailMessage = "Tables not loaded";
-                        PARSING = true;
+                        DONE = true;
                         break;
 
                     //unfinished group (ie: missing a comment terminaor or string ending)
                     case GOLD.ParseMessage.GroupError:
                         FailMessage = "Runaway group";
-                        PARSING = true;
+                        DONE = true;
                         break;
                 }
             }
