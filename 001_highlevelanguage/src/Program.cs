@@ -456,7 +456,7 @@ namespace highlevelanguage
 
         static List<ExprResultToken> exprBreakdown(ref List<ExprToken> line)
         {
-            List<ExprResultToken> stickBreak = new List<ExprResultToken>();
+            List<ExprResultToken> steps = new List<ExprResultToken>();
             Queue<ExprResultToken> breakupQueue = new Queue<ExprResultToken>();
             Stack<ExprToken> stack = new Stack<ExprToken>();
             foreach (ExprToken item in line)
@@ -529,9 +529,9 @@ namespace highlevelanguage
                             value_return = true;
 
                             ExprToken cmd = new ExprToken("raw", "mul");
-                            ExprToken a = new ExprToken("raw", "@" + (counter + 1));
-                            ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, a});
-                            stickBreak.Add(result_temp);
+                            ExprToken target = new ExprToken("raw", "@" + (counter + 1));
+                            ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, target});
+                            steps.Add(result_temp);
                             counter++;
                             j = 0;
                         }
@@ -552,9 +552,9 @@ namespace highlevelanguage
                             value_return = true;
 
                             ExprToken cmd = new ExprToken("raw", "add");
-                            ExprToken responder = new ExprToken("raw", "@" + (counter + 1));
-                            ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, responder });
-                            stickBreak.Add(result_temp);
+                            ExprToken target = new ExprToken("raw", "@" + (counter + 1));
+                            ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, target });
+                            steps.Add(result_temp);
                             counter++;
                             j = 0;
                         }
@@ -568,9 +568,9 @@ namespace highlevelanguage
                             value_return = true;
 
                             ExprToken cmd = new ExprToken("raw", "sub");
-                            ExprToken responder = new ExprToken("raw", "@"+(counter + 1));
-                            ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, responder });
-                            stickBreak.Add(result_temp);
+                            ExprToken target = new ExprToken("raw", "@"+(counter + 1));
+                            ExprResultToken result_temp = new ExprResultToken(new ExprToken[] { cmd, arg1, arg2, target });
+                            steps.Add(result_temp);
                             counter++;
                             j = 0;
                         }
@@ -583,7 +583,7 @@ namespace highlevelanguage
             // line is handed back as the reduced last group: the last step's temporary, or the
             // lone operand of a group such as (x) that needed no step.
             line = lastBreakup.container;
-            return stickBreak;
+            return steps;
         }
     }
 }
